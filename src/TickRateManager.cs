@@ -2,12 +2,7 @@ using MelroVik;
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
-
-// Just to avoid confusion with the tick() methode
-public interface ITickable
-{
-    void Tick();
-}
+using Debug = UnityEngine.Debug;
 
 public class TickRateManager : MonoBehaviour
 {
