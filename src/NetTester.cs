@@ -49,6 +49,8 @@ public class NetTester : MonoBehaviour
             return;
         }
 
+        byte[] data = Encoding.UTF8.GetBytes(message);
+        stream.Write(data, 0, data.Length);
         Debug.Log("Sent: " + message);
     }
 
@@ -90,6 +92,7 @@ public class NetTester : MonoBehaviour
 
     private void Update()
     {
+        ReadMessage();
         if (Input.GetKeyDown(KeyCode.L))
         {
             SendNetMessage("O meu belo teste caça");

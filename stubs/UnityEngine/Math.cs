@@ -61,8 +61,8 @@ namespace UnityEngine
 
         static float Wrap(float radians)
         {
-            float d = radians * 180f / MathF.PI % 360f;
-            return d < 0 ? d + 360f : d >= 360f ? 0 : d;
+            float d = radians * 180f / MathF.PI % 360f + 360f;
+            return d >= 360f ? d - 360f : d;
         }
 
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
