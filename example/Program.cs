@@ -25,7 +25,7 @@ public static class Program
         {
             double now = clock.Elapsed.TotalSeconds;
             if (now >= waitUntil && lines.TryTake(out string line))
-                try { waitUntil = now + Run(line.Split(' ', 3)); }
+                try { waitUntil = now + Run(line); }
                 catch (Exception e) { Console.WriteLine("Cannot do '" + line + "': " + e.Message); }
             if (now >= waitUntil && lines.IsCompleted)
                 break;
@@ -37,21 +37,25 @@ public static class Program
     }
 
     /// <summary>Carries out one typed line; returns the seconds to wait before the next.</summary>
-    static double Run(string[] words)
+    static double Run(string line)
     {
+        string[] words = line.Split(' ', 3);
         string arg = words.Length > 1 ? words[1] : "", rest = words.Length > 2 ? words[2] : "";
         switch (words[0])
         {
             case "type": Scenes.Find(arg).GetComponent<TMP_InputField>().text = rest; break;
             case "click": Scenes.Find(arg).GetComponent<Button>().onClick(); break;
             case "press": Engine.Press(arg); break;
-            case "axis": Engine.Axis(arg, float.Parse(rest, CultureInfo.InvariantCulture)); break;
+            case "axis": // the axis name may hold a space, as in Mouse X
+                int last = line.LastIndexOf(' ');
+                Engine.Axis(line.Substring(5, last - 5), float.Parse(line.Substring(last + 1), CultureInfo.InvariantCulture));
+                break;
             case "wait": return double.Parse(arg, CultureInfo.InvariantCulture);
             case "show":
                 foreach (GameObject g in Engine.objects.Where(g => g.activeInHierarchy))
                     Console.WriteLine(g.name + " " + g.transform.position + " " + g.transform.rotation.eulerAngles);
                 break;
-            default: Console.WriteLine("Unknown command: " + string.Join(" ", words)); break;
+            default: Console.WriteLine("Unknown command: " + line); break;
         }
         return 0;
     }
