@@ -192,9 +192,8 @@ public class NetworkManager : MonoBehaviour
                     case 2:
                         NewPlayerPacket npPacket = new NewPlayerPacket();
                         npPacket.FromBytes(data, stream, reader);
-                        // Only the text before the first '#' is shown; a nickname without '#'
-                        // makes Substring throw.
-                        PlayerManager.instance.CreateNewPlayer(npPacket.p_index,npPacket.nickname.Substring(0,npPacket.nickname.IndexOf('#')), npPacket.position);
+                        // Only the text before the first '#' is shown.
+                        PlayerManager.instance.CreateNewPlayer(npPacket.p_index,npPacket.nickname.Split('#')[0], npPacket.position);
                         break;
                     case 3:
                         RTTPacket rttPacket = new RTTPacket();

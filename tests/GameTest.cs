@@ -55,7 +55,7 @@ public abstract class GameTest : IDisposable
     protected static GameObject Find(string name) => Scenes.Find(name);
 
     /// <summary>Loads the game scene against the listener and takes the registration and clock sync.</summary>
-    protected void Join(string nickname = "Ann")
+    protected RTTPacket Join(string nickname = "Ann")
     {
         (ConnectionInfo.IP, ConnectionInfo.Port, ConnectionInfo.nickname) = ("127.0.0.1", Port.ToString(), nickname);
         Engine.Load(1);
@@ -64,7 +64,7 @@ public abstract class GameTest : IDisposable
         stream = server.GetStream();
         stream.ReadTimeout = 5000;
         Assert.Equal(nickname.PadRight(16, '#'), Read<RegisterPacket>().nicknameToken);
-        Read<RTTPacket>();
+        return Read<RTTPacket>();
     }
 
     protected T Read<T>() where T : BaseInfo, new()
@@ -79,8 +79,10 @@ public abstract class GameTest : IDisposable
         return packet;
     }
 
-    byte[] ReadBytes(int count)
+    /// <summary>Runs frames until the client has sent that many bytes, then reads them.</summary>
+    protected byte[] ReadBytes(int count)
     {
+        Assert.True(Until(() => server.Available >= count));
         byte[] data = new byte[count];
         stream.ReadExactly(data);
         return data;
