@@ -74,11 +74,9 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 
-    public class Behaviour : Component { }
+    public class MonoBehaviour : Component { }
 
-    public class MonoBehaviour : Behaviour { }
-
-    public class Camera : Behaviour
+    public class Camera : Component
     {
         public static Camera main => Engine.objects
             .Where(g => g.tag == "MainCamera" && g.activeInHierarchy && !Engine.destroyed.Contains(g))
