@@ -81,6 +81,7 @@ public class NetworkManager : MonoBehaviour
                     DisconnectPlayer(client, stream);
                     // Scene 2 is loaded whenever the connection is lost or cannot be used.
                     SceneManager.LoadScene(2);
+                    return;
                 }
 
                 if (bytesRead < currentPacketSize - offset)
@@ -127,6 +128,7 @@ public class NetworkManager : MonoBehaviour
             // Client disconnected
             DisconnectPlayer(client, stream);
             SceneManager.LoadScene(2);
+            return;
         }
 
 
@@ -240,7 +242,7 @@ public class NetworkManager : MonoBehaviour
         stream.Close();
         client.Close();
 
-        client = null;
+        this.client = null;
         Debug.Log("Disconnected");
     }
 
@@ -335,11 +337,11 @@ public class NetworkManager : MonoBehaviour
                 try
                 {
                     await stream.WriteAsync(data, 0, data.Length);
-                    break;
+                    return;
                 }
                 catch (IOException ex)
                 {
-                    Debug.LogError("Failed to send message: " + e.Message);
+                    Debug.LogError("Failed to send message: " + ex.Message);
                     attempts--;
                     if (attempts == 0)
                         break;

@@ -5,6 +5,7 @@ public class PredictionMovement : MonoBehaviour
     [SerializeField] float thresholdDistance;
     [SerializeField] float snappingDistance;
     float receivedVelMag;
+    Vector3 receivedPos;
     Vector3 newPosVel;
     Vector3 velocity;
     float adjustmentDistance;
@@ -20,6 +21,7 @@ public class PredictionMovement : MonoBehaviour
     public void UpdatePosVel(Vector3 pos, Vector3 vel, Vector3 rot, long timeStamp)
     {
         pathCorrected = false;
+        receivedPos = pos;
         newPosVel = pos - transform.position; // Vector from current position to where it was sent
         if (newPosVel.magnitude > snappingDistance) // Too far away, i think it's just better to snap
         {
@@ -63,7 +65,7 @@ public class PredictionMovement : MonoBehaviour
 
         rb.velocity = velocity;
 
-        if (receivedVelMag < 0.5f && transform.position.x < thresholdDistance && transform.position.y < thresholdDistance && transform.position.z < thresholdDistance) // Correction speed limit;
+        if (receivedVelMag < 0.5f && (receivedPos - transform.position).magnitude < thresholdDistance) // Correction speed limit;
         {
             velocity = Vector3.zero;
             rb.velocity = velocity;

@@ -57,7 +57,8 @@ public class TickRateManager : MonoBehaviour
         // gives 40.
         long RTT = (stopwatch.ElapsedMilliseconds - packet.client_timeStamp)/2;
 
-        timeStampOffSet = packet.server_timeStamp - RTT;
+        // The server's clock now reads its stamp plus the way back; the local clock reads Elapsed.
+        timeStampOffSet = packet.server_timeStamp + RTT - stopwatch.ElapsedMilliseconds;
         Debug.Log(RTT);
         Debug.Log(GetTimeStamp());
     }

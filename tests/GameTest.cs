@@ -55,7 +55,7 @@ public abstract class GameTest : IDisposable
     protected static GameObject Find(string name) => Scenes.Find(name);
 
     /// <summary>Loads the game scene against the listener and takes the registration and clock sync.</summary>
-    protected RTTPacket Join(string nickname = "Ann")
+    protected RTTPacket Join(string nickname = "Ann", string token = null)
     {
         (ConnectionInfo.IP, ConnectionInfo.Port, ConnectionInfo.nickname) = ("127.0.0.1", Port.ToString(), nickname);
         Engine.Load(1);
@@ -63,7 +63,7 @@ public abstract class GameTest : IDisposable
         server = listener.AcceptTcpClient();
         stream = server.GetStream();
         stream.ReadTimeout = 5000;
-        Assert.Equal(nickname.PadRight(16, '#'), Read<RegisterPacket>().nicknameToken);
+        Assert.Equal(token ?? nickname.PadRight(16, '#'), Read<RegisterPacket>().nicknameToken);
         return Read<RTTPacket>();
     }
 

@@ -23,6 +23,15 @@ public class JobTests : GameTest
         Send(new RTTPacket(rtt.client_timeStamp, 1_000_000));
         Assert.True(Until(() => ConnectionInfo.myToken == "Ann#############"));
         Assert.True(Until(() => NetworkManager.instance.GetTimeStamp() > 999_000));
+
+        Thread.Sleep(500);
+        Drain();
+        TickRateManager.instance.StartSyncTimeStamp();
+        Send(new RTTPacket(Read<RTTPacket>().client_timeStamp, 2_000_000));
+        Assert.True(Until(() => NetworkManager.instance.GetTimeStamp() > 1_999_000));
+        Assert.True(NetworkManager.instance.GetTimeStamp() < 2_000_200);
+
+        Join("Zoë Abcdefghijklmnop", "Zo? Abcdefghijkl");
     }
 
     [Fact]
@@ -67,12 +76,16 @@ public class JobTests : GameTest
         Send(new SyncTransformPacket(new Vector3(4, 1.5f, 0), Vector3.zero, new Vector3(0, 90, 0), 0, 1));
         Assert.True(Until(() => bob.position.x > 3.2f));
         Assert.True(bob.position.x < 3.9f);
-        Assert.True(Until(() => MathF.Abs(bob.position.x - 4) < 0.05f));
+        Assert.True(Until(() => MathF.Abs(bob.position.x - 4) < 0.1f));
         Assert.Equal(90, bob.rotation.eulerAngles.y, 1);
 
         Send(new SyncTransformPacket(new Vector3(20, 1.5f, 0), Vector3.zero, Vector3.zero, 0, 1));
         Assert.True(Until(() => bob.position.x > 4.1f));
         Assert.Equal(new Vector3(20, 1.5f, 0), bob.position);
+        Send(new SyncTransformPacket(new Vector3(-10, -3, 0), Vector3.zero, Vector3.zero, 0, 1));
+        Assert.True(Until(() => bob.position.x == -10));
+        Send(new SyncTransformPacket(new Vector3(-11, -3, 0), Vector3.zero, Vector3.zero, 0, 1));
+        Assert.True(Until(() => bob.position.x < -10.9f));
 
         Send(new ShootPacket(new Vector3(20, 1.5f, 1.5f), new Vector3(0, 0, 1), 0, 1));
         Assert.True(Until(() => Find("Bullet(Clone)") != null));

@@ -171,12 +171,12 @@ namespace MelroVik
             }
             this.nickname = nickname;
             this.position = position;
-            size = 48;
+            size = 33;
         }
 
         public NewPlayerPacket()
         {
-            size = 48;
+            size = 33;
         }
 
         public override void FromBytes(byte[] data, MemoryStream ms, BinaryReader reader)
@@ -268,8 +268,8 @@ namespace MelroVik
         public string nicknameToken;
 
         /// <summary>
-        /// Uses the same 16-character '#' padding as NewPlayerPacket. A null nickname throws at the
-        /// Length check.
+        /// Uses the same 16-character '#' padding as NewPlayerPacket; longer names are cut to 16. A
+        /// null nickname throws at the Length check.
         /// </summary>
         public RegisterPacket(string nickname)
         {
@@ -280,9 +280,10 @@ namespace MelroVik
                     nickname += "#";
                 }
             }
+            else
+                nickname = nickname.Substring(0, 16);
             nicknameToken = nickname;
-            // 17 is 1 length-prefix byte plus 16 one-byte UTF-8 characters. That holds for a
-            // padded ASCII name of exactly 16 characters.
+            // 17 is 1 length-prefix byte plus 16 characters, written as one ASCII byte each.
             size = 17;
         }
 
@@ -305,7 +306,8 @@ namespace MelroVik
             byte[] data;
             using (var ms = new MemoryStream())
             {
-                using (var writer = new BinaryWriter(ms))
+                // ASCII keeps one byte a character; a character outside it is written as '?'.
+                using (var writer = new BinaryWriter(ms, System.Text.Encoding.ASCII))
                 {
                     // Type tag 4 identifies RegisterPacket.
                     writer.Write(4);
