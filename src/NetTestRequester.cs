@@ -29,8 +29,8 @@ public class NetTestRequester : MonoBehaviour
         {
             NetworkManager nm = NetworkManager.instance;
 
-            ShootPacket shss = new ShootPacket(new Vector3(1, 2, 3), new Vector3(4, 5, 6), 0, 1);
-            nm.SendNetMessage(shss, true, true);
+            ShootPacket shootPacket = new ShootPacket(new Vector3(1, 2, 3), new Vector3(4, 5, 6), 0, 1);
+            nm.SendNetMessage(shootPacket, true, true);
         }
 
         if (Input.GetKeyDown(KeyCode.J))

@@ -142,9 +142,9 @@ public class NetworkManager : MonoBehaviour
         else
         {
             incompleteBuffer.AddRange(buffer);
-            using (MemoryStream stream2 = new MemoryStream(incompleteBuffer.ToArray()))
+            using (MemoryStream headerStream = new MemoryStream(incompleteBuffer.ToArray()))
             {
-                using (BinaryReader reader = new BinaryReader(stream2))
+                using (BinaryReader reader = new BinaryReader(headerStream))
                 {
                     // Cleared before the type is assigned, because Clear also resets
                     // currentPacketType. The reader works on its own copy of the bytes.
