@@ -296,9 +296,7 @@ namespace MelroVik
         {
             // Reads BinaryWriter's length-prefixed string. The padding '#' characters stay in the
             // token as received.
-            string token = reader.ReadString();
-            nicknameToken = token;
-            
+            nicknameToken = reader.ReadString();
         }
 
         public override byte[] ToBytes()
