@@ -1,6 +1,6 @@
-// Plain stand-in for the game's server, so that the client's jobs can run: it is not a rebuild of
-// the game's server and holds no game rules beyond registering, relaying, damage and the typed
-// health and end commands.
+// Plain stand-in for the game's server, so that the client can run against it: it is not a
+// rebuild of the game's server and holds no game rules beyond registering, relaying, damage and
+// the typed health and end commands.
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;

@@ -4,14 +4,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The jobs of ../shared/JOBS.md, by number, through the scenes of example/.</summary>
-public class JobTests : GameTest
+/// <summary>What the game does in play, from the menu to the end, through the scenes of example/.</summary>
+public class GameplayTests : GameTest
 {
     static Transform Player => Find("Player").transform;
     static List<GameObject> NetworkedPlayers => Engine.objects.Where(g => g.name == "NetworkedPlayer(Clone)").ToList();
 
     [Fact]
-    public void Job2_4_5_JoinRegistersSyncsTheClockAndTakesTheToken()
+    public void JoinRegistersSyncsTheClockAndTakesTheToken()
     {
         (ConnectionInfo.IP, ConnectionInfo.Port, ConnectionInfo.myToken) = ("nowhere", "", null);
         Engine.Load(1);
@@ -35,7 +35,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job3_11_ReceivesSplitAndBackToBackPacketsAndStopsAtAnUnknownType()
+    public void ReceivesSplitAndBackToBackPacketsAndStopsAtAnUnknownType()
     {
         Join();
         byte[] newPlayer = new NewPlayerPacket(1, "Bob", new Vector3(3, 1.5f, 0)).ToBytes();
@@ -52,7 +52,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job6_9_AnotherPlayerJoinsAndLeaves()
+    public void AnotherPlayerJoinsAndLeaves()
     {
         Join();
         TextMeshProUGUI list = Find("playersText").GetComponent<TextMeshProUGUI>();
@@ -67,7 +67,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job7_8_AnotherPlayerMovesAndShoots()
+    public void AnotherPlayerMovesAndShoots()
     {
         Join();
         Send(new NewPlayerPacket(1, "Bob", new Vector3(3, 1.5f, 0)));
@@ -92,7 +92,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_HealthBarDeathAndRevive()
+    public void HealthBarDeathAndRevive()
     {
         Join();
         Drain();
@@ -113,7 +113,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_GameEndLoadsWonOrLost()
+    public void GameEndLoadsWonOrLost()
     {
         Join();
         Send(new GameEndPacket(true));
@@ -124,7 +124,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job13_14_MoveJumpOnlyOnTheGroundAndLook()
+    public void MoveJumpOnlyOnTheGroundAndLook()
     {
         Join();
         Rigidbody body = Player.GetComponent<Rigidbody>();
@@ -150,7 +150,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_SendsItsTransformOnlyWhenItChanged()
+    public void SendsItsTransformOnlyWhenItChanged()
     {
         Join();
         Assert.Equal(new Vector3(0, 1.5f, 0), Read<SyncTransformPacket>().position);
@@ -162,7 +162,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_17_ShootsAndTheBulletHitsOrExpires()
+    public void ShootsAndTheBulletHitsOrExpires()
     {
         Join();
         Drain();
@@ -182,7 +182,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job18_19_20_ConnectionLostMenuAndGetReady()
+    public void ConnectionLostMenuAndGetReady()
     {
         Join();
         Find("ready").GetComponent<Button>().onClick();
@@ -198,7 +198,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job21_22_TestersSceneGravityAndNetTester()
+    public void TestersSceneGravityAndNetTester()
     {
         Engine.Load(5);
         Find("NetTester").GetComponent<NetTester>().serverPort = Port;
@@ -221,7 +221,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job23_NetTestKeysSendSamplePackets()
+    public void NetTestKeysSendSamplePackets()
     {
         Join();
         Drain();
